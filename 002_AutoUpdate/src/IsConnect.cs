@@ -1,0 +1,22 @@
+using System.Net;
+using System.Net.Sockets;
+
+namespace AutoUpdate
+{
+  public class IsConnect
+  {
+    public static bool CheckServerState(string Ipaddress, int i_port)
+    {
+      IPAddress address = IPAddress.Parse(Ipaddress);
+      try
+      {
+        new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp).Connect((EndPoint) new IPEndPoint(address, i_port));
+        return true;
+      }
+      catch
+      {
+        return false;
+      }
+    }
+  }
+}
