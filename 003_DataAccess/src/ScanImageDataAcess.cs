@@ -1,3 +1,4 @@
+using Brarano.Common.Utilities;
 using Model;
 using System;
 using System.Collections.Generic;
@@ -65,8 +66,8 @@ namespace DataAccess
                 SQLiteParametersss[3].Value = imageName.ClassId;
                 SQLiteParametersss[4].Value = imageName.TeacherId;
                 // The list of image names is stored as JSON text. The readers below parse it back
-                // with JsonToObject<List<string>>, so both sides must keep the same format.
-                SQLiteParametersss[5].Value = SerializeHelper.ToJSON(imageName.ImageName);
+                // with ParseFormByJson<List<string>>, so both sides must keep the same format.
+                SQLiteParametersss[5].Value = JSONHelper.GetJSON<List<string>>(imageName.ImageName);
                 // A new scan always starts as not uploaded and without a fault flag.
                 SQLiteParametersss[6].Value = false;
                 SQLiteParametersss[7].Value = false;
@@ -137,10 +138,10 @@ namespace DataAccess
                     scanImageData.Id = dr["Id"].ToString();
                     // ImageName and ImageInfo are JSON arrays. A row whose ImageInfo was never set
                     // would be parsed from an empty string.
-                    scanImageData.ImageName = SerializeHelper.JsonToObject<List<string>>(dr["ImageName"].ToString());
+                    scanImageData.ImageName = JSONHelper.ParseFormByJson<List<string>>(dr["ImageName"].ToString());
                     scanImageData.Batch = dr["Batch"].ToString();
                     scanImageData.IsUpload = Convert.ToBoolean(dr["IsUpload"]);
-                    scanImageData.ImageInfo = SerializeHelper.JsonToObject<List<string>>(dr["ImageInfo"].ToString());
+                    scanImageData.ImageInfo = JSONHelper.ParseFormByJson<List<string>>(dr["ImageInfo"].ToString());
                    scanImageData.Examid = dr["ExamId"].ToString();
                     // ScanNum is parsed with int.Parse, so a null or non-numeric value in that
                     // column throws and aborts the whole read.
@@ -206,10 +207,10 @@ namespace DataAccess
                 {
                     scanImageData = new ScanImageData();
                     scanImageData.Id = dr["Id"].ToString();
-                    scanImageData.ImageName = SerializeHelper.JsonToObject<List<string>>(dr["ImageName"].ToString());
+                    scanImageData.ImageName = JSONHelper.ParseFormByJson<List<string>>(dr["ImageName"].ToString());
                     scanImageData.Batch = dr["Batch"].ToString();
                     scanImageData.IsUpload = Convert.ToBoolean(dr["IsUpload"]);
-                    scanImageData.ImageInfo = SerializeHelper.JsonToObject<List<string>>(dr["ImageInfo"].ToString());
+                    scanImageData.ImageInfo = JSONHelper.ParseFormByJson<List<string>>(dr["ImageInfo"].ToString());
                     scanImageData.Examid = dr["ExamId"].ToString();
                     scanImageData.ScanNum = int.Parse(dr["ScanNum"].ToString());
                     lstScanImageData.Add(scanImageData);
@@ -257,7 +258,7 @@ namespace DataAccess
                     scanImageData.TeacherId = dr["teacherid"].ToString();
                     scanImageData.Answerid = dr["answerid"].ToString();
                     scanImageData.Paperid = dr["paperid"].ToString();
-                    scanImageData.ImageName = SerializeHelper.JsonToObject<List<string>>(dr["ImageName"].ToString());
+                    scanImageData.ImageName = JSONHelper.ParseFormByJson<List<string>>(dr["ImageName"].ToString());
                     scanImageData.Examid = dr["ExamId"].ToString();
                     scanImageData.ScanNum = int.Parse(dr["ScanNum"].ToString());
                     lstScanImageData.Add(scanImageData);
@@ -294,7 +295,7 @@ namespace DataAccess
                     scanImageData = new ScanImageData();
                     scanImageData.Id = dr["Id"].ToString();
                   
-                    scanImageData.ImageName = SerializeHelper.JsonToObject<List<string>>(dr["ImageName"].ToString());
+                    scanImageData.ImageName = JSONHelper.ParseFormByJson<List<string>>(dr["ImageName"].ToString());
                     scanImageData.Batch = dr["Batch"].ToString();
                     scanImageData.Examid = dr["ExamId"].ToString();
                     scanImageData.ScanNum = int.Parse(dr["ScanNum"].ToString());
@@ -354,7 +355,7 @@ namespace DataAccess
                 {
                     scanImageData = new ScanImageData();
                     scanImageData.Id = dr["Id"].ToString();
-                    scanImageData.ImageName = SerializeHelper.JsonToObject<List<string>>(dr["ImageName"].ToString());
+                    scanImageData.ImageName = JSONHelper.ParseFormByJson<List<string>>(dr["ImageName"].ToString());
                     scanImageData.Batch = dr["Batch"].ToString();
                     scanImageData.Examid = dr["ExamId"].ToString();
                     scanImageData.ScanNum = int.Parse(dr["ScanNum"].ToString());
