@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    [Collection("store")]
+    [Collection("stand-ins")]
     public class DataAccessTests
     {
         static DataAccessTests()

@@ -78,9 +78,8 @@ namespace AliOSS
             {
                 using (System.IO.FileStream fs = File.Open(v_file, FileMode.Open))
                 {
-                    int p = fs.Name.LastIndexOf("\\");
-                    // Only the part after the last backslash is kept, so a path using forward
-                    // slashes alone keeps its whole text in the key. The key's date prefix and the
+                    int p = fs.Name.LastIndexOfAny(new[] { '\\', '/' });
+                    // The key's date prefix and the
                     // folder year and month below come from separate DateTime.Now reads, so they
                     // can disagree across midnight.
                     string objKey =DateTime.Now.ToString("yyyyMMdd")+"_"+ fs.Name.Substring(p + 1);
