@@ -112,7 +112,7 @@ namespace view
             MachineInfo mi = getInfo();
             if (mi != null)
             {
-                string info = Utils.Common.JsonHelper.JsonSerialization<MachineInfo>(mi);
+                string info = Brarano.Common.Utilities.JSONHelper.GetJSON<MachineInfo>(mi);
 
                 string json = "{\"appid\":\"YOUR_APP_ID\",\"ts\":\"1457450385\",\"sign\":\"YOUR_SIGN\"}";
 
