@@ -11,14 +11,6 @@ namespace Tests
     [Collection("stand-ins")]
     public class DataAccessTests
     {
-        static DataAccessTests()
-        {
-            if (CheckUpgradeInfo.checkIsUpgrade())
-            {
-                CheckUpgradeInfo.upgradeDataBase();
-            }
-        }
-
         private readonly LocalServices services = new LocalServices();
         private readonly string batch = Guid.NewGuid().ToString("N");
 

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using AutoUpdate;
+using DataAccess;
 using Utils;
 using Xunit;
 
@@ -10,7 +11,7 @@ namespace Tests
 {
     /// <summary>
     /// The stand-in server on the port that config.ini names, serving a new temporary root with
-    /// the bucket that config.ini names.
+    /// the bucket that config.ini names; and the store.
     /// </summary>
     public sealed class ServerFixture : IDisposable
     {
@@ -23,6 +24,9 @@ namespace Tests
         {
             Directory.CreateDirectory(Path.Combine(Root, Bucket));
             Start();
+            // The store, as Shell makes it on load.
+            if (CheckUpgradeInfo.checkIsUpgrade())
+                CheckUpgradeInfo.upgradeDataBase();
         }
 
         public void Start()
