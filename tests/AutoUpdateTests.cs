@@ -28,7 +28,7 @@ namespace Tests
         /// </summary>
         private string WriteList(string folder, params string[] files)
         {
-            string port = new Uri(Utils.OperateINI.ReadString("SYSTEM", "endpoint", "", true, "")).Port.ToString();
+            int port = server.Port;
             string list = Path.Combine(folder, "UpdateList.xml");
             File.WriteAllText(list, "<AutoUpdater><Url>http://127.0.0.1:" + port + "/update/</Url><ServerIp>127.0.0.1</ServerIp><ServerPort>" + port + "</ServerPort>"
                 + "<Application applicationId=\"test\"><Version>1</Version></Application><Files>"

@@ -17,7 +17,7 @@ namespace Tests
     {
         public readonly string Root = Path.Combine(Path.GetTempPath(), "standin-" + Guid.NewGuid().ToString("N"));
         public readonly string Bucket = OperateINI.ReadString("SYSTEM", "bucket", "", true, "");
-        private readonly int port = new Uri(OperateINI.ReadString("SYSTEM", "endpoint", "", true, "")).Port;
+        public readonly int Port = new Uri(OperateINI.ReadString("SYSTEM", "endpoint", "", true, "")).Port;
         private Process server;
 
         public ServerFixture()
@@ -32,8 +32,8 @@ namespace Tests
         public void Start()
         {
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "bin", "stubs", "StandInServer.exe");
-            server = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + port + " \"" + Root + "\"") { UseShellExecute = false });
-            for (int i = 0; i < 100 && !IsConnect.CheckServerState("127.0.0.1", port); i++)
+            server = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + Port + " \"" + Root + "\"") { UseShellExecute = false });
+            for (int i = 0; i < 100 && !IsConnect.CheckServerState("127.0.0.1", Port); i++)
             {
                 Thread.Sleep(100);
             }

@@ -18,7 +18,7 @@ namespace view
         private readonly LocalServices localServices = new LocalServices();
         private readonly HardwareInfo hardwareInfo = new HardwareInfo();
         // The upload round: a new time-stamped value per run of the window and per re-upload.
-        private string uploadRound = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+        private string uploadRound = NewRound();
         private TextBox txtTeacher;
         private TextBox txtSchool;
         private TextBox txtClass;
@@ -124,10 +124,15 @@ namespace view
         {
             this.Run(() =>
             {
-                this.uploadRound = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+                this.uploadRound = NewRound();
                 this.localServices.reUploadupdate(this.txtBatch.Text, this.uploadRound);
                 this.Upload();
             });
+        }
+
+        private static string NewRound()
+        {
+            return DateTime.Now.ToString("yyyyMMddHHmmssfff");
         }
 
         /// <summary>
