@@ -301,6 +301,7 @@ namespace AutoUpdate
     {
       if (this.availableUpdate > 0)
       {
+        this.btnNext.Enabled = false;
         Thread thread = new Thread(new ThreadStart(this.DownUpdateFile));
         thread.IsBackground = true;
         thread.Start();
@@ -311,7 +312,7 @@ namespace AutoUpdate
 
     private void DownUpdateFile()
     {
-      this.Cursor = Cursors.WaitCursor;
+      this.Invoke((MethodInvoker) (() => this.Cursor = Cursors.WaitCursor));
       this.mainAppExe = this.updaterXmlFiles.GetNodeValue("//EntryPoint");
       foreach (Process process in Process.GetProcesses())
       {
@@ -329,16 +330,21 @@ namespace AutoUpdate
         if (!FrmUpdate.IsUnderFolder(this.tempUpdatePath, this.tempUpdatePath + fileName))
           continue;
         string fileUrl = this.updateUrl + this.lvUpdateList.Items[itemIndex].Text.Trim();
-        WebResponse response = WebRequest.Create(fileUrl).GetResponse();
-        long contentLength = response.ContentLength;
-        this.lbState.Text = "正在下载更新文件,请稍后...";
-        this.pbDownFile.Value = 0;
-        this.pbDownFile.Maximum = (int) contentLength;
+        WebResponse response = null;
+        FileStream fileStream = null;
         try
         {
+          response = WebRequest.Create(fileUrl).GetResponse();
+          long contentLength = response.ContentLength;
+          this.Invoke((MethodInvoker) (() =>
+          {
+            this.lbState.Text = "正在下载更新文件,请稍后...";
+            this.pbDownFile.Value = 0;
+            this.pbDownFile.Maximum = (int) Math.Max(contentLength, 0L);
+          }));
           Stream responseStream = response.GetResponseStream();
           StreamReader streamReader = new StreamReader(responseStream);
-          byte[] buffer = new byte[contentLength];
+          byte[] buffer = new byte[Math.Max(contentLength, 0L)];
           int remaining = buffer.Length;
           int offset = 0;
           while (contentLength > 0L)
@@ -349,27 +355,60 @@ namespace AutoUpdate
               break;
             offset += read;
             remaining -= read;
-            this.pbDownFile.Value += read;
-            float downloadedKb = (float) offset / 1024f;
-            float totalKb = (float) buffer.Length / 1024f;
-            int percent = Convert.ToInt32(downloadedKb / totalKb * 100f);
-            this.lvUpdateList.Items[itemIndex].SubItems[3].Text = percent.ToString() + "%";
+            this.Invoke((MethodInvoker) (() =>
+            {
+              this.pbDownFile.Value += read;
+              float downloadedKb = (float) offset / 1024f;
+              float totalKb = (float) buffer.Length / 1024f;
+              int percent = Convert.ToInt32(downloadedKb / totalKb * 100f);
+              this.lvUpdateList.Items[itemIndex].SubItems[3].Text = percent.ToString() + "%";
+            }));
+          }
+          // The stream ended before the announced length: the file is incomplete.
+          if (remaining > 0)
+            throw new EndOfStreamException();
+          // No announced length (-1): the file is the whole stream.
+          if (contentLength < 0L)
+          {
+            MemoryStream whole = new MemoryStream();
+            responseStream.CopyTo(whole);
+            buffer = whole.ToArray();
           }
           string downloadPath = this.tempUpdatePath + fileName;
           this.appupdater.CreateDirtory(downloadPath);
-          FileStream fileStream = new FileStream(downloadPath, FileMode.Create, FileAccess.Write);
+          fileStream = new FileStream(downloadPath, FileMode.Create, FileAccess.Write);
           fileStream.Write(buffer, 0, buffer.Length);
           responseStream.Close();
           streamReader.Close();
           fileStream.Close();
         }
-        catch (WebException ex)
+        catch (Exception ex)
         {
-          MessageBox.Show("更新文件下载失败！" + ex.Message.ToString(), "错误", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+          // A failed file stops the update before the finish page; "Next" tries again. After
+          // "Cancel" the window is gone and there is nothing to tell.
+          if (this.IsDisposed)
+            return;
+          this.Invoke((MethodInvoker) (() =>
+          {
+            MessageBox.Show("更新文件下载失败！" + ex.Message.ToString(), "错误", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            this.btnNext.Enabled = true;
+            this.Cursor = Cursors.Default;
+          }));
+          return;
+        }
+        finally
+        {
+          if (fileStream != null)
+            fileStream.Close();
+          if (response != null)
+            response.Close();
         }
       }
-      this.InvalidateControl();
-      this.Cursor = Cursors.Default;
+      this.Invoke((MethodInvoker) (() =>
+      {
+        this.InvalidateControl();
+        this.Cursor = Cursors.Default;
+      }));
     }
 
     private static bool IsUnderFolder(string folder, string path)
