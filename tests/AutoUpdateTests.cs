@@ -20,7 +20,7 @@ namespace Tests
             Directory.CreateDirectory(program);
             // CheckServerConnect reads %Temp%, which Windows always has.
             Environment.SetEnvironmentVariable("Temp", program);
-            localList = WriteList(program, "a.txt:1.0:", "b.txt:1.0:");
+            localList = WriteList(program, "a.txt:1.9:", "b.txt:1.0:");
         }
 
         /// <summary>
@@ -42,12 +42,12 @@ namespace Tests
         {
             string published = Path.Combine(server.Root, "update");
             Directory.CreateDirectory(published);
-            string serverList = WriteList(published, "a.txt:1.1:", "b.txt:1.0:", "c.txt:1.0:sub\\");
+            string serverList = WriteList(published, "a.txt:1.10:", "b.txt:1.0:", "c.txt:1.0:sub\\");
             AppUpdater updater = new AppUpdater();
 
             Assert.Equal("0", updater.GetUpdateInfo(localList));
             Assert.Equal(2, updater.CheckForUpdate(updater.serverXmlFile, localList, out Hashtable files));
-            Assert.Equal(new[] { "a.txt", "1.1", "" }, ((string[])files[0]).Take(3));
+            Assert.Equal(new[] { "a.txt", "1.10", "" }, ((string[])files[0]).Take(3));
             Assert.Equal(new[] { "c.txt", "1.0", "sub\\" }, ((string[])files[1]).Take(3));
 
             // What "Next" downloads into the temporary folder.

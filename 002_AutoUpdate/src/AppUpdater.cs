@@ -97,7 +97,7 @@ namespace AutoUpdate
           updateFileList.Add((object) count, (object) fileInfo);
           ++count;
         }
-        else if (foundIndex > -1 && version.CompareTo(localList[foundIndex + 1].ToString()) > 0)
+        else if (foundIndex > -1 && AppUpdater.IsNewer(version, localList[foundIndex + 1].ToString()))
         {
           fileInfo[0] = name;
           fileInfo[1] = version;
@@ -109,6 +109,18 @@ namespace AutoUpdate
       return count;
     }
 
+    /// <summary>
+    /// Compares numbered versions part by part (1.10 is newer than 1.9); others as text.
+    /// </summary>
+    private static bool IsNewer(string version, string localVersion)
+    {
+      Version serverVersion;
+      Version currentVersion;
+      if (Version.TryParse(version, out serverVersion) && Version.TryParse(localVersion, out currentVersion))
+        return serverVersion > currentVersion;
+      return version.CompareTo(localVersion) > 0;
+    }
+
     public bool DownAutoUpdateFile(string downpath)
     {
       bool result = false;
@@ -117,22 +129,25 @@ namespace AutoUpdate
       string localFile = downpath + "/UpdateList.xml";
       try
       {
-        if (WebRequest.Create(this.UpdaterUrl).GetResponse().ContentLength > 0L)
+        using (WebResponse response = WebRequest.Create(this.UpdaterUrl).GetResponse())
         {
-          try
+          if (response.ContentLength > 0L)
           {
-            new WebClient().DownloadFile(this.UpdaterUrl, localFile);
-            result = true;
-          }
-          catch
-          {
-            result = true;
+            try
+            {
+              new WebClient().DownloadFile(this.UpdaterUrl, localFile);
+              result = true;
+            }
+            catch
+            {
+              result = false;
+            }
           }
         }
       }
       catch
       {
-        result = true;
+        result = false;
       }
       return result;
     }

@@ -10,8 +10,11 @@ namespace AutoUpdate
       IPAddress address = IPAddress.Parse(Ipaddress);
       try
       {
-        new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp).Connect((EndPoint) new IPEndPoint(address, i_port));
-        return true;
+        using (Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+        {
+          socket.Connect((EndPoint) new IPEndPoint(address, i_port));
+          return true;
+        }
       }
       catch
       {
