@@ -168,9 +168,7 @@ namespace DataAccess
         }
 
         /// <summary>
-        /// This is the multi-school form of the query above. The school filter is added only when
-        /// the list holds exactly one id. With two or more ids, every school's rows for the paper
-        /// are returned, not just the listed ones.
+        /// This is the multi-school form of the query above: the rows of the listed schools.
         /// </summary>
         public static List<ScanImageData> GetScanImageData( string paperId, List<string> schoolIds, int type)
         {
@@ -195,11 +193,10 @@ namespace DataAccess
                 {
                     cmd.CommandText = string.Format("select Id,ImageName,IsHandle,IsUpload,ImageInfo,Batch,ExamId,ScanNum  from ScanImageData where PaperId = '{0}' and IsHandle = 1 and IsUpload = 0", EscapeSql(paperId));
                 }
-                // Only a single-school list narrows the query; a longer list leaves it unfiltered
-                // by school.
-                if (schoolIds.Count == 1)
+                cmd.CommandText += " and SchoolId in (" + string.Join(",", schoolIds.Select((sch, index) => "@SchoolId" + index).ToArray()) + ")";
+                for (int index = 0; index < schoolIds.Count; index++)
                 {
-                    cmd.CommandText += string.Format(" and SchoolId = '{0}'", EscapeSql(schoolIds[0]));
+                    cmd.Parameters.AddWithValue("@SchoolId" + index, schoolIds[index]);
                 }
                 dr = SQLiteHelper.ExecuteReader(Connection, cmd);
                 ScanImageData scanImageData = null;
