@@ -52,15 +52,17 @@ namespace Tests
         }
 
         [Fact]
-        public void PutObjectStoresOnlyFormalObjects()
+        public void PutObjectStoresInTheBucketOfItsType()
         {
             AliYunOSS oss = new AliYunOSS();
             oss.putObject(myAliYunOssUploadObjectType.formal, new MemoryStream(new byte[] { 1, 2, 3 }), "x/obj.bin");
             Assert.Equal("ok", oss.ErrMsg);
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(server.Root, server.Bucket, "x/obj.bin")));
 
+            oss = new AliYunOSS("id", "secret", OperateINI.ReadString("SYSTEM", "endpoint", "", true, ""), server.Bucket, "nosuch");
             oss.putObject(myAliYunOssUploadObjectType.oringal, new MemoryStream(new byte[] { 1 }), "x/orig.bin");
-            Assert.NotEqual("ok", oss.ErrMsg);
+            Assert.Equal("ok", oss.ErrMsg);
+            Assert.Equal(new byte[] { 1 }, File.ReadAllBytes(Path.Combine(server.Root, server.Bucket, "x/orig.bin")));
         }
     }
 }

@@ -13,15 +13,16 @@ namespace AliOSS
         string accessKeyid = string.Empty;
         string accessKeySecret = string.Empty;
         string endpoint = "http://oss-cn-hangzhou.aliyuncs.com";
+        string bucketOriginal = string.Empty;
         string bucketFormal = string.Empty;
         OssClient client = null;
         public AliYunOSS(string accessKeyid, string accessKeySecret, string endpoint, string bucketOriginal, string bucketFormal)
         {
             this.accessKeyid = accessKeyid;
             this.accessKeySecret = accessKeySecret;
-            // A null or blank endpoint falls back to the Hangzhou endpoint; the bucketOriginal
-            // argument is not stored.
+            // A null or blank endpoint falls back to the Hangzhou endpoint.
             this.endpoint = string.IsNullOrWhiteSpace(endpoint) ? "http://oss-cn-hangzhou.aliyuncs.com" : endpoint;
+            this.bucketOriginal = bucketOriginal;
             this.bucketFormal = bucketFormal;
             client = new OssClient(this.endpoint, this.accessKeyid, this.accessKeySecret);
         }
@@ -116,7 +117,7 @@ namespace AliOSS
             switch (objtype)
             {
                 case myAliYunOssUploadObjectType.oringal:
-                    bucket = "";
+                    bucket = this.bucketOriginal;
                     break;
                 case myAliYunOssUploadObjectType.formal:
                     bucket = this.bucketFormal;
