@@ -55,7 +55,7 @@ namespace Tests
         }
 
         [Fact]
-        public void DataSetIsExportedAsCsv()
+        public void DataIsExportedAsCsvAndWord()
         {
             DataSet data = new DataSet();
             data.Tables.Add(Depts());
@@ -71,6 +71,19 @@ namespace Tests
                 Thread.ResetAbort();
             }
             Assert.Contains("Dept\nId,Name,\n01,Sales,", page.ToString());
+
+            // A Word export is sent in the charset that its header declares.
+            Request();
+            try
+            {
+                new Export().ExportToDoc("部门", new Label { Text = "销售部" });
+            }
+            catch (ThreadAbortException)
+            {
+                Thread.ResetAbort();
+            }
+            Assert.Contains("销售部", page.ToString());
+            Assert.Equal(HttpContext.Current.Response.Charset, HttpContext.Current.Response.ContentEncoding.WebName, true);
         }
 
         [Fact]
@@ -79,7 +92,8 @@ namespace Tests
             string json = JSONHelper.GetJSON<List<string>>(new List<string> { "a.jpg", "b\"c" });
             Assert.Equal("[\"a.jpg\",\"b\\\"c\"]", json);
             Assert.Equal(new[] { "a.jpg", "b\"c" }, JSONHelper.ParseFormByJson<List<string>>(json));
-            Assert.Equal("\"a\"\"b\"", JSONHelper.JSON(new List<string> { "a", "b" }));
+            Assert.Equal("[\"a\",\"b\"]", JSONHelper.JSON(new List<string> { "a", "b" }));
+            Assert.Equal("[]", JSONHelper.JSON(new List<string>()));
         }
 
         [Fact]
@@ -88,10 +102,10 @@ namespace Tests
             Request();
             JsCommon.alert("a\tb'c\u0010");
             HttpContext.Current.Response.Flush();
-            // The tab is dropped, the quote escaped (as \' or \u0027), code 16 kept.
-            Assert.StartsWith("<Script language='JavaScript'>alert('ab\\", page.ToString());
+            // The tab is kept, the quote escaped (as \' or \u0027), code 16 dropped.
+            Assert.StartsWith("<Script language='JavaScript'>alert('a\\tb\\", page.ToString());
             Assert.DoesNotContain("b'c", page.ToString());
-            Assert.EndsWith("c\\u0010');</Script>", page.ToString());
+            Assert.EndsWith("c');</Script>", page.ToString());
         }
 
         [Fact]

@@ -26,6 +26,7 @@ namespace Brarano.Common.Utilities
             HttpContext.Current.Response.Clear();
             HttpContext.Current.Response.Buffer = true;
             HttpContext.Current.Response.Charset = "GB2312";
+            HttpContext.Current.Response.ContentEncoding = System.Text.Encoding.GetEncoding("GB2312");
             HttpContext.Current.Response.AppendHeader("Content-Disposition", "attachment;filename=" + FileName2 + ".doc");
             // The body is the control's HTML markup, served under a Word content type with a .doc
             // name.

@@ -51,17 +51,20 @@ namespace Brarano.Common.Utilities
             StringBuilder sb = new StringBuilder();
             try
             {
-                // Items are appended with no brackets or commas, so two items give {...}{...}
-                // rather than a JSON array. An empty list gives "".
+                // Two items give [{...},{...}]; an empty list gives [].
                 DataContractJsonSerializer serializer = new DataContractJsonSerializer(typeof(T));
+                sb.Append("[");
                 foreach (T model in vals)
                 {
                     using (MemoryStream ms = new MemoryStream())
                     {
                         serializer.WriteObject(ms, model);
+                        if (sb.Length > 1)
+                            sb.Append(",");
                         sb.Append(Encoding.UTF8.GetString(ms.ToArray()));
                     }
                 }
+                sb.Append("]");
             }
             catch (Exception ex)
             {

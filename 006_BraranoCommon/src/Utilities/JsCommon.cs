@@ -12,8 +12,9 @@ namespace Brarano.Common.Utilities
         /// <param name="message">提示信息</param>
         public static void alert(string message)
         {
-            // Characters below code 16 are removed first. JavaScriptStringEncode then escapes
-            // quotes and backslashes, so the message cannot end the string literal.
+            // Control characters other than tabs and line breaks are removed first.
+            // JavaScriptStringEncode then escapes quotes and backslashes, so the message cannot end
+            // the string literal.
             message = HttpUtility.JavaScriptStringEncode(DeleUnVisible(message));
 
             string jsString = "<Script language='JavaScript'>alert('" + message + "');</Script>";
@@ -78,9 +79,9 @@ namespace Brarano.Common.Utilities
             for (int i = 0; i < soustring.Length; i++)
             {
                 int c = soustring[i];
-                // Only codes 0 to 15 are dropped: "a\tb" becomes "ab", while codes 16 to 31 pass
-                // through. Null input throws.
-                if (c >= 16)
+                // Control characters (codes 0 to 31) are dropped, but for tabs and line breaks.
+                // Null input throws.
+                if (c >= 32 || c == '\t' || c == '\n' || c == '\r')
                 {
                     buder.Append(soustring[i].ToString());
                 }
