@@ -75,30 +75,34 @@ namespace view
 
 
             #region win32_PhysicalMemory.Capacity
-            ManagementObjectSearcher moSearcher_Phisical = new ManagementObjectSearcher();
-            moSearcher_Phisical.Query = new SelectQuery("Win32_PhysicalMemory ", "", new string[] { "Capacity" });
-            ManagementObjectCollection moReturnCollection_Phisical = moSearcher_Phisical.Get();
-            ManagementObjectCollection.ManagementObjectEnumerator moReturnEnumerator_Phisical = moReturnCollection_Phisical.GetEnumerator();
-            long totalPhy = 0;
-            while (moReturnEnumerator_Phisical.MoveNext())
+            using (ManagementObjectSearcher moSearcher_Phisical = new ManagementObjectSearcher())
             {
-                ManagementBaseObject mo_Phisical = moReturnEnumerator_Phisical.Current;
-                if (mo_Phisical.Properties["Capacity"].Value != null)
+                moSearcher_Phisical.Query = new SelectQuery("Win32_PhysicalMemory ", "", new string[] { "Capacity" });
+                using (ManagementObjectCollection moReturnCollection_Phisical = moSearcher_Phisical.Get())
+                using (ManagementObjectCollection.ManagementObjectEnumerator moReturnEnumerator_Phisical = moReturnCollection_Phisical.GetEnumerator())
                 {
-                    try
+                    long totalPhy = 0;
+                    while (moReturnEnumerator_Phisical.MoveNext())
                     {
-                        totalPhy += long.Parse(mo_Phisical.Properties["Capacity"].Value.ToString());
-                    }
-                    catch
-                    {
+                        ManagementBaseObject mo_Phisical = moReturnEnumerator_Phisical.Current;
+                        if (mo_Phisical.Properties["Capacity"].Value != null)
+                        {
+                            try
+                            {
+                                totalPhy += long.Parse(mo_Phisical.Properties["Capacity"].Value.ToString());
+                            }
+                            catch
+                            {
 
-                        return 0;
+                                return 0;
+                            }
+                        }
                     }
+                    // Dividing before the cast keeps the value within int for any realistic amount
+                    // of memory.
+                    return (int)(totalPhy / (1024 * 1024));
                 }
             }
-            // Dividing before the cast keeps the value within int for any realistic amount of
-            // memory.
-            return (int)(totalPhy / (1024 * 1024));
 
             #endregion
 
@@ -118,11 +122,11 @@ namespace view
 
 
                 string token = Utils.CommUtils.EncodeBase64("UTF-8", json);
-                // Both the payload and the token are Base64 text placed into the query string as
-                // they are, with no URL encoding.
+                // Both the payload and the token are Base64 text, URL-encoded into the query string
+                // so that '+', '/' and '=' reach the server as they are.
                 string sendData = Utils.CommUtils.EncodeBase64("UTF-8", info);
 
-                string tempUri = BaseAddress + "/" + UpgradeInterFace + "/?uid=" + uid + "&data=" + sendData + "&token=" + token + "";
+                string tempUri = BaseAddress + "/" + UpgradeInterFace + "/?uid=" + uid + "&data=" + Uri.EscapeDataString(sendData) + "&token=" + Uri.EscapeDataString(token) + "";
                 HttpClient httpclient = new HttpClient();
 
                 // The response type is string, and the send result is not inspected.

@@ -76,7 +76,7 @@ namespace StandInServer
         }
 
         /// <summary>
-        /// The raw values: the client puts Base64 into the query without URL-encoding it.
+        /// The values URL-decoded, as a web server reads a query ('+' is a space).
         /// </summary>
         private static Dictionary<string, string> Query(string raw)
         {
@@ -84,7 +84,7 @@ namespace StandInServer
             foreach (string pair in raw.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] parts = pair.Split(new[] { '=' }, 2);
-                query[parts[0]] = parts.Length > 1 ? parts[1] : "";
+                query[parts[0]] = parts.Length > 1 ? WebUtility.UrlDecode(parts[1]) : "";
             }
             return query;
         }

@@ -22,9 +22,13 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         public ObjectQuery Query { get; set; }
+
+        public void Dispose()
+        {
+        }
 
         public ManagementObjectCollection Get()
         {
@@ -47,7 +51,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         private readonly List<ManagementObject> instances = new List<ManagementObject>();
 
@@ -98,6 +102,10 @@ namespace System.Management
         IEnumerator IEnumerable.GetEnumerator()
         {
             return GetEnumerator();
+        }
+
+        public void Dispose()
+        {
         }
 
         public class ManagementObjectEnumerator : IEnumerator, IDisposable
