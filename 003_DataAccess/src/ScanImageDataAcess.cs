@@ -410,8 +410,7 @@ namespace DataAccess
         }
 
         /// <summary>
-        /// This is the multi-school count. Unlike the list query, it always filters with SchoolId
-        /// IN (...), even when there are several ids.
+        /// This is the multi-school count. Like the list query, it filters with SchoolId IN (...).
         /// </summary>
         public static int GetScanImageDataNum( string paperId, List<string> schoolIds, string batch,  int type)
         {
