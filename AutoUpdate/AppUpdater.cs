@@ -33,7 +33,6 @@ namespace AutoUpdate
 
     public AppUpdater()
     {
-      this.handle = this.handle;
     }
 
     [DllImport("Kernel32")]
@@ -42,7 +41,7 @@ namespace AutoUpdate
     public void Dispose()
     {
       this.Dispose(true);
-      GC.SuppressFinalize((object) this);
+      GC.SuppressFinalize(this);
     }
 
     private void Dispose(bool disposing)
@@ -84,17 +83,17 @@ namespace AutoUpdate
           string localName = localFiles.Item(localIndex).Attributes["Name"].Value.Trim();
           string localVersion = localFiles.Item(localIndex).Attributes["Ver"].Value.Trim();
           string localPath = localFiles.Item(localIndex).Attributes["path"].Value.Trim();
-          localList.Add((object) localName);
-          localList.Add((object) localVersion);
-          localList.Add((object) localPath);
+          localList.Add(localName);
+          localList.Add(localVersion);
+          localList.Add(localPath);
         }
-        int foundIndex = localList.IndexOf((object) name);
+        int foundIndex = localList.IndexOf(name);
         if (foundIndex == -1)
         {
           fileInfo[0] = name;
           fileInfo[1] = version;
           fileInfo[2] = filePath;
-          updateFileList.Add((object) count, (object) fileInfo);
+          updateFileList.Add(count, fileInfo);
           ++count;
         }
         else if (foundIndex > -1 && AppUpdater.IsNewer(version, localList[foundIndex + 1].ToString()))
@@ -102,7 +101,7 @@ namespace AutoUpdate
           fileInfo[0] = name;
           fileInfo[1] = version;
           fileInfo[2] = filePath;
-          updateFileList.Add((object) count, (object) fileInfo);
+          updateFileList.Add(count, fileInfo);
           ++count;
         }
       }
@@ -225,7 +224,7 @@ namespace AutoUpdate
         {
           for (int index = 0; index < htUpdateFile.Count; ++index)
           {
-            string[] fileInfo = (string[]) htUpdateFile[(object) index];
+            string[] fileInfo = (string[]) htUpdateFile[index];
             if (!AppUpdater.IsUnderFolder(currentDirectory, currentDirectory + "\\" + fileInfo[2] + fileInfo[0]) || !AppUpdater.IsUnderFolder(currentDirectory, currentDirectory + "\\" + fileInfo[2]) || !AppUpdater.IsUnderFolder(tempUpdatePath, tempUpdatePath + "\\" + fileInfo[0]))
               continue;
             if (!File.Exists(currentDirectory + "\\" + fileInfo[2] + fileInfo[0]))

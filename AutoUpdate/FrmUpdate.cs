@@ -38,7 +38,7 @@ namespace AutoUpdate
     private GroupBox groupBox3;
     private GroupBox groupBox4;
     private Button btnFinish;
-    private ColumnHeader path;
+    private ColumnHeader chPath;
     private Label lbverinfo;
     private Label verinfo;
     private XmlFiles updaterXmlFiles;
@@ -68,7 +68,7 @@ namespace AutoUpdate
       this.lvUpdateList = new ListView();
       this.chFileName = new ColumnHeader();
       this.chVersion = new ColumnHeader();
-      this.path = new ColumnHeader();
+      this.chPath = new ColumnHeader();
       this.chProgress = new ColumnHeader();
       this.pbDownFile = new ProgressBar();
       this.lbState = new Label();
@@ -94,12 +94,12 @@ namespace AutoUpdate
       this.pic.Size = new Size(96, 240);
       this.pic.TabIndex = 1;
       this.pic.TabStop = false;
-      this.panel1.Controls.Add((Control) this.lvUpdateList);
-      this.panel1.Controls.Add((Control) this.label1);
-      this.panel1.Controls.Add((Control) this.groupBox2);
-      this.panel1.Controls.Add((Control) this.pbDownFile);
-      this.panel1.Controls.Add((Control) this.lbState);
-      this.panel1.Controls.Add((Control) this.groupBox1);
+      this.panel1.Controls.Add(this.lvUpdateList);
+      this.panel1.Controls.Add(this.label1);
+      this.panel1.Controls.Add(this.groupBox2);
+      this.panel1.Controls.Add(this.pbDownFile);
+      this.panel1.Controls.Add(this.lbState);
+      this.panel1.Controls.Add(this.groupBox1);
       this.panel1.Location = new Point(110, 8);
       this.panel1.Name = "panel1";
       this.panel1.Size = new Size(346, 247);
@@ -120,7 +120,7 @@ namespace AutoUpdate
       {
         this.chFileName,
         this.chVersion,
-        this.path,
+        this.chPath,
         this.chProgress
       });
       this.lvUpdateList.Location = new Point(3, 45);
@@ -133,8 +133,8 @@ namespace AutoUpdate
       this.chFileName.Width = 150;
       this.chVersion.Text = "版本号";
       this.chVersion.Width = 120;
-      this.path.Text = "更新路径";
-      this.path.Width = 0;
+      this.chPath.Text = "更新路径";
+      this.chPath.Width = 0;
       this.chProgress.Text = "进度";
       this.chProgress.Width = 55;
       this.pbDownFile.Location = new Point(3, 219);
@@ -163,12 +163,12 @@ namespace AutoUpdate
       this.btnCancel.TabIndex = 4;
       this.btnCancel.Text = "取消(&C)";
       this.btnCancel.Click += new EventHandler(this.btnCancel_Click);
-      this.panel2.Controls.Add((Control) this.txbverinfo);
-      this.panel2.Controls.Add((Control) this.verinfo);
-      this.panel2.Controls.Add((Control) this.lbverinfo);
-      this.panel2.Controls.Add((Control) this.label2);
-      this.panel2.Controls.Add((Control) this.groupBox3);
-      this.panel2.Controls.Add((Control) this.groupBox4);
+      this.panel2.Controls.Add(this.txbverinfo);
+      this.panel2.Controls.Add(this.verinfo);
+      this.panel2.Controls.Add(this.lbverinfo);
+      this.panel2.Controls.Add(this.label2);
+      this.panel2.Controls.Add(this.groupBox3);
+      this.panel2.Controls.Add(this.groupBox4);
       this.panel2.Location = new Point(39, 8);
       this.panel2.Name = "panel2";
       this.panel2.Size = new Size(346, 240);
@@ -219,12 +219,12 @@ namespace AutoUpdate
       this.AutoScaleBaseSize = new Size(6, 14);
       this.ClientSize = new Size(463, 300);
       this.ControlBox = false;
-      this.Controls.Add((Control) this.pic);
-      this.Controls.Add((Control) this.panel1);
-      this.Controls.Add((Control) this.btnNext);
-      this.Controls.Add((Control) this.btnFinish);
-      this.Controls.Add((Control) this.btnCancel);
-      this.Controls.Add((Control) this.panel2);
+      this.Controls.Add(this.pic);
+      this.Controls.Add(this.panel1);
+      this.Controls.Add(this.btnNext);
+      this.Controls.Add(this.btnFinish);
+      this.Controls.Add(this.btnCancel);
+      this.Controls.Add(this.panel2);
       this.FormBorderStyle = FormBorderStyle.FixedSingle;
       this.Icon = (Icon) componentResourceManager.GetObject("$this.Icon");
       this.MaximizeBox = false;
@@ -243,7 +243,7 @@ namespace AutoUpdate
     [STAThread]
     private static void Main()
     {
-      Application.Run((Form) new FrmUpdate());
+      Application.Run(new FrmUpdate());
     }
 
     private void FrmUpdate_Load(object sender, EventArgs e)
@@ -264,7 +264,7 @@ namespace AutoUpdate
           return;
         for (int index = 0; index < this.htUpdateFile.Count; ++index)
         {
-          string[] fileInfo = (string[]) this.htUpdateFile[(object) index];
+          string[] fileInfo = (string[]) this.htUpdateFile[index];
           this.lvUpdateList.Items.Add(new ListViewItem(fileInfo));
         }
       }
@@ -358,8 +358,8 @@ namespace AutoUpdate
             this.Invoke((MethodInvoker) (() =>
             {
               this.pbDownFile.Value += read;
-              float downloadedKb = (float) offset / 1024f;
-              float totalKb = (float) buffer.Length / 1024f;
+              float downloadedKb = offset / 1024f;
+              float totalKb = buffer.Length / 1024f;
               int percent = Convert.ToInt32(downloadedKb / totalKb * 100f);
               this.lvUpdateList.Items[itemIndex].SubItems[3].Text = percent.ToString() + "%";
             }));
@@ -390,7 +390,7 @@ namespace AutoUpdate
             return;
           this.Invoke((MethodInvoker) (() =>
           {
-            MessageBox.Show("更新文件下载失败！" + ex.Message.ToString(), "错误", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            MessageBox.Show("更新文件下载失败！" + ex.Message, "错误", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             this.btnNext.Enabled = true;
             this.Cursor = Cursors.Default;
           }));
@@ -429,9 +429,9 @@ namespace AutoUpdate
       this.Close();
       this.Dispose();
       this.appupdater.UpdateFile(this.htUpdateFile, this.tempUpdatePath);
-      string index = System.Configuration.ConfigurationManager.AppSettings["PrjName"];
-      if (File.Exists(index))
-        Process.Start(index);
+      string prjName = System.Configuration.ConfigurationManager.AppSettings["PrjName"];
+      if (File.Exists(prjName))
+        Process.Start(prjName);
       Application.Exit();
     }
 

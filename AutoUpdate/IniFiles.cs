@@ -25,8 +25,8 @@ namespace AutoUpdate
 
     public string IniReadvalue(string Section, string Key)
     {
-      StringBuilder retVal = new StringBuilder((int) byte.MaxValue);
-      IniFiles.GetPrivateProfileString(Section, Key, "", retVal, (int) byte.MaxValue, this.path);
+      StringBuilder retVal = new StringBuilder(byte.MaxValue);
+      IniFiles.GetPrivateProfileString(Section, Key, "", retVal, byte.MaxValue, this.path);
       return retVal.ToString();
     }
   }

@@ -12,7 +12,7 @@ namespace AutoUpdate
       {
         using (Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
         {
-          socket.Connect((EndPoint) new IPEndPoint(address, i_port));
+          socket.Connect(new IPEndPoint(address, i_port));
           return true;
         }
       }

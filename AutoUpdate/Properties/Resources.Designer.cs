@@ -22,7 +22,7 @@ namespace AutoUpdate.Properties
     {
       get
       {
-        if (object.ReferenceEquals((object) AutoUpdate.Properties.Resources.resourceMan, (object) null))
+        if (object.ReferenceEquals(AutoUpdate.Properties.Resources.resourceMan, null))
           AutoUpdate.Properties.Resources.resourceMan = new ResourceManager("AutoUpdate.Properties.Resources", typeof (AutoUpdate.Properties.Resources).Assembly);
         return AutoUpdate.Properties.Resources.resourceMan;
       }
