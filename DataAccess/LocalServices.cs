@@ -28,11 +28,10 @@ namespace DataAccess
         /// </summary>
         /// <param name="paperId"></param>
         /// <param name="schoolId"></param>
-        /// <param name="imageName"></param>
-        public bool SaveScanImageData(string paperId, string schoolId, ScanImageData imageName)
+        /// <param name="scanImageData"></param>
+        public bool SaveScanImageData(string paperId, string schoolId, ScanImageData scanImageData)
         {
-            bool b = ScanImageDataAcess.SaveScanImageData(paperId, schoolId, imageName);
-            return b;
+            return ScanImageDataAcess.SaveScanImageData(paperId, schoolId, scanImageData);
         }
         /// <summary>
         /// 更新图片上传状态

@@ -30,7 +30,7 @@ namespace DataAccess
         /// one row was written. The VALUES list is positional, so its sixteen entries must stay in
         /// the exact column order of the ScanImageData table.
         /// </summary>
-        public static bool SaveScanImageData(string paperId , string SchoolId , ScanImageData imageName )
+        public static bool SaveScanImageData(string paperId , string SchoolId , ScanImageData scanImageData )
         {
 
             try
@@ -40,7 +40,7 @@ namespace DataAccess
                 // The order of this array must match the placeholders in CommandText, because the
                 // values below are assigned by index. For example, index 8 is @Batch and index 15
                 // is @uploadstate.
-                SQLiteParameter[] SQLiteParametersss = {
+                SQLiteParameter[] parameters = {
                     new SQLiteParameter("@Id", DbType.String),
                     new SQLiteParameter("@PaperId", DbType.String),
                     new SQLiteParameter("@SchoolId", DbType.String),
@@ -60,36 +60,36 @@ namespace DataAccess
                    };
                 // Each row gets a fresh GUID in hyphenated "D" form. Other methods locate a row by
                 // this Id string.
-                SQLiteParametersss[0].Value = Guid.NewGuid().ToString("D");
-                SQLiteParametersss[1].Value = paperId;
-                SQLiteParametersss[2].Value = SchoolId;
-                SQLiteParametersss[3].Value = imageName.ClassId;
-                SQLiteParametersss[4].Value = imageName.TeacherId;
+                parameters[0].Value = Guid.NewGuid().ToString("D");
+                parameters[1].Value = paperId;
+                parameters[2].Value = SchoolId;
+                parameters[3].Value = scanImageData.ClassId;
+                parameters[4].Value = scanImageData.TeacherId;
                 // The list of image names is stored as JSON text. The readers below parse it back
                 // with ParseFormByJson<List<string>>, so both sides must keep the same format.
-                SQLiteParametersss[5].Value = JSONHelper.GetJSON<List<string>>(imageName.ImageName);
+                parameters[5].Value = JSONHelper.GetJSON<List<string>>(scanImageData.ImageName);
                 // A new scan always starts as not uploaded and without a fault flag.
-                SQLiteParametersss[6].Value = false;
-                SQLiteParametersss[7].Value = false;
-                SQLiteParametersss[8].Value = imageName.Batch;
+                parameters[6].Value = false;
+                parameters[7].Value = false;
+                parameters[8].Value = scanImageData.Batch;
                 // Both timestamps are written as sortable local time ("s"), e.g.
                 // 2020-05-01T08:30:00. Later updates instead write SQLite
                 // datetime('now','localtime'), which separates date and time with a space rather
                 // than a T.
-                SQLiteParametersss[9].Value = System.DateTime.Now.ToString("s");
-                SQLiteParametersss[10].Value = System.DateTime.Now.ToString("s");
-                SQLiteParametersss[11].Value = imageName.Answerid;
-                SQLiteParametersss[12].Value = imageName.ScanNum;
-                SQLiteParametersss[13].Value = imageName.Examid;
+                parameters[9].Value = System.DateTime.Now.ToString("s");
+                parameters[10].Value = System.DateTime.Now.ToString("s");
+                parameters[11].Value = scanImageData.Answerid;
+                parameters[12].Value = scanImageData.ScanNum;
+                parameters[13].Value = scanImageData.Examid;
                 // The BatchUpLoad column takes the value of Mode. GetUploadImagData and
                 // reUploadupdate match rows on this column.
-                SQLiteParametersss[14].Value = imageName.Mode;
+                parameters[14].Value = scanImageData.Mode;
                 // uploadstate starts at "0". GetScanImageData(batch) only returns rows that are
                 // still at 0.
-                SQLiteParametersss[15].Value = "0";
+                parameters[15].Value = "0";
 
 
-                if (SQLiteHelper.ExecuteNonQuery(Connection,cmd.CommandText,cmd.CommandType,SQLiteParametersss) >0)
+                if (SQLiteHelper.ExecuteNonQuery(Connection,cmd.CommandText,cmd.CommandType,parameters) >0)
                 {
                     return true;
                 }
