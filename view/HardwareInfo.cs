@@ -2,7 +2,6 @@ using AutoUpdate;
 using FSLib.Network.Http;
 using FSLib.Network.Http.ResponseStreamContent;
 using System;
-using System.Collections;
 using System.IO;
 using System.Management;
 using System.Windows.Forms;
@@ -28,9 +27,7 @@ namespace view
         {
             MachineInfo mi = new MachineInfo();
             string path = Application.StartupPath + "\\UpdateList.xml";
-            string verstion = string.Empty;
             XmlFiles xml = null;
-            Hashtable ht = new Hashtable();
             if (File.Exists(path))
             {
 

@@ -53,7 +53,7 @@ namespace view
 
                     startInfo.UseShellExecute = true;
                     startInfo.WorkingDirectory = Environment.CurrentDirectory;
-                    startInfo.FileName = Application.ExecutablePath; ;
+                    startInfo.FileName = Application.ExecutablePath;
                     startInfo.Verb = "runas";
                     try
                     {
