@@ -33,8 +33,7 @@ namespace Brarano.Common
         {
             // Only the exact, case-sensitive value "Y" turns logging on. A missing setting or any
             // other value gives false.
-            bool result = "Y".Equals(System.Configuration.ConfigurationManager.AppSettings["LogSQL"]) ? true : false;
-            return result;
+            return "Y".Equals(System.Configuration.ConfigurationManager.AppSettings["LogSQL"]);
         }
         #endregion
 

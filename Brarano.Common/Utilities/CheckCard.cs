@@ -54,12 +54,12 @@ namespace Brarano.Common.Utilities
                 else
                     this.Xb = "男";
 
-                DateTime d1 = DateTime.Now;
-                DateTime d2 = DateTime.Parse(num.Substring(6, 4) + "-" + num.Substring(10, 2) + "-" + num.Substring(12, 2) + " 00:00:00");
-                TimeSpan dt = d1 - d2;
+                DateTime now = DateTime.Now;
+                DateTime birthDate = DateTime.Parse(num.Substring(6, 4) + "-" + num.Substring(10, 2) + "-" + num.Substring(12, 2) + " 00:00:00");
+                TimeSpan sinceBirth = now - birthDate;
 
                 // Days are divided by 365 with no leap-day correction, so 3650 days gives 10.
-                this.age = dt.Days / 365;
+                this.age = sinceBirth.Days / 365;
 
             }
             else if (num.Length == 15)
@@ -70,11 +70,11 @@ namespace Brarano.Common.Utilities
                 else
                     this.Xb = "男";
 
-                DateTime d1 = DateTime.Now;
-                DateTime d2 = DateTime.Parse("19" + num.Substring(6, 2) + "-" + num.Substring(8, 2) + "-" + num.Substring(10, 2) + " 00:00:00");
-                TimeSpan dt = d1 - d2;
+                DateTime now = DateTime.Now;
+                DateTime birthDate = DateTime.Parse("19" + num.Substring(6, 2) + "-" + num.Substring(8, 2) + "-" + num.Substring(10, 2) + " 00:00:00");
+                TimeSpan sinceBirth = now - birthDate;
 
-                this.age = dt.Days / 365;
+                this.age = sinceBirth.Days / 365;
 
 
             }
@@ -188,7 +188,7 @@ namespace Brarano.Common.Utilities
                 // Counts whole calendar years only. A birth year ten below the current year gives
                 // 10, whether or not the birthday has passed. Returns false only when input4 is
                 // not an integer.
-                age = Convert.ToInt32(System.DateTime.Now.Year) - Convert.ToInt32(input4);
+                age = System.DateTime.Now.Year - Convert.ToInt32(input4);
                 return true;
             }
             catch

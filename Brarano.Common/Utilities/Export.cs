@@ -22,12 +22,12 @@ namespace Brarano.Common.Utilities
         {
             // UTF-8 URL encoding keeps non-ASCII file names intact in the Content-Disposition
             // header.
-            string FileName2 = HttpUtility.UrlEncode(FileName, System.Text.Encoding.UTF8);
+            string encodedFileName = HttpUtility.UrlEncode(FileName, System.Text.Encoding.UTF8);
             HttpContext.Current.Response.Clear();
             HttpContext.Current.Response.Buffer = true;
             HttpContext.Current.Response.Charset = "GB2312";
             HttpContext.Current.Response.ContentEncoding = System.Text.Encoding.GetEncoding("GB2312");
-            HttpContext.Current.Response.AppendHeader("Content-Disposition", "attachment;filename=" + FileName2 + ".doc");
+            HttpContext.Current.Response.AppendHeader("Content-Disposition", "attachment;filename=" + encodedFileName + ".doc");
             // The body is the control's HTML markup, served under a Word content type with a .doc
             // name.
             HttpContext.Current.Response.ContentType = "application/ms-word";
@@ -57,9 +57,9 @@ namespace Brarano.Common.Utilities
             // The body is HTML, not a native workbook. The leading meta tag declares UTF-8 so the
             // opener decodes it correctly. The response is not cleared first, so anything already
             // buffered goes out ahead of it.
-            string FileName2 = HttpUtility.UrlEncode(FileName, System.Text.Encoding.UTF8);
+            string encodedFileName = HttpUtility.UrlEncode(FileName, System.Text.Encoding.UTF8);
             //输出HTTP头
-            HttpContext.Current.Response.AppendHeader("Content-Disposition", "attachment;filename=" + FileName2 + ".xls");
+            HttpContext.Current.Response.AppendHeader("Content-Disposition", "attachment;filename=" + encodedFileName + ".xls");
             HttpContext.Current.Response.Charset = "UTF-8";
             HttpContext.Current.Response.ContentEncoding = System.Text.Encoding.UTF8;
             HttpContext.Current.Response.ContentType = "application/ms-excel";
@@ -97,13 +97,13 @@ namespace Brarano.Common.Utilities
             //启用缓存
             HttpContext.Current.Response.Buffer = true;
 
-            string filename2 = HttpUtility.UrlEncode(FileName, System.Text.Encoding.UTF8);
+            string encodedFileName = HttpUtility.UrlEncode(FileName, System.Text.Encoding.UTF8);
             //指定字符集
             HttpContext.Current.Response.Charset = "GB2312";
             HttpContext.Current.Response.ContentEncoding = System.Text.Encoding.GetEncoding("GB2312");
 
             //输出HTTP头
-            HttpContext.Current.Response.AppendHeader("Content-Disposition", "attachment;filename=" + filename2 + ".htm");
+            HttpContext.Current.Response.AppendHeader("Content-Disposition", "attachment;filename=" + encodedFileName + ".htm");
             HttpContext.Current.Response.ContentType = "application/ms-html";
 
             //不将页面视图存储到Session
@@ -140,13 +140,13 @@ namespace Brarano.Common.Utilities
         /// <param name="ds"></param>
         public void ExportTocsv(string FileName, DataSet ds)
         {
-            string FileName2 = HttpUtility.UrlEncode(FileName, System.Text.Encoding.UTF8);
+            string encodedFileName = HttpUtility.UrlEncode(FileName, System.Text.Encoding.UTF8);
             // The whole body is built in memory before any header is written.
             string content = ExportCSV(ds);
 
             System.String attachment = System.String.Format(
            "attachment;filename={0}",
-           FileName2 + ".csv");
+           encodedFileName + ".csv");
             HttpContext.Current.Response.AppendHeader
            ("Content-disposition", attachment);
             HttpContext.Current.Response.Write(content);

@@ -71,22 +71,22 @@ namespace Brarano.Common.Utilities
         /// <summary>
         /// 剥离不可见字符
         /// </summary>
-        /// <param name="soustring"></param>
+        /// <param name="sourceString"></param>
         /// <returns></returns>
-        public static string DeleUnVisible(string soustring)
+        public static string DeleUnVisible(string sourceString)
         {
-            StringBuilder buder = new StringBuilder(131);
-            for (int i = 0; i < soustring.Length; i++)
+            StringBuilder builder = new StringBuilder(131);
+            for (int i = 0; i < sourceString.Length; i++)
             {
-                int c = soustring[i];
+                int c = sourceString[i];
                 // Control characters (codes 0 to 31) are dropped, but for tabs and line breaks.
                 // Null input throws.
                 if (c >= 32 || c == '\t' || c == '\n' || c == '\r')
                 {
-                    buder.Append(soustring[i].ToString());
+                    builder.Append(sourceString[i].ToString());
                 }
             }
-            return buder.ToString();
+            return builder.ToString();
         }
 
 
